@@ -248,6 +248,7 @@ public class MainMenuManager : MonoBehaviour
     {
         Debug.Log("OnJoinedRoom");
         GA.API.Design.NewEvent("Photon:Joined Room");
+        StartCoroutine(delayToShowJoined());
     }
 
     IEnumerator FadeOutGUIColors()

@@ -425,6 +425,9 @@ public class PhotonAirplane : MonoBehaviour
 
 	}
 			
+	// Other pilots' copies receive the switcher's position with the id.
+	[RPC] private void SwitchPlane(Vector3 switcherPosition, int id) { SwitchPlane(id); }
+
 	/// <summary>
 	/// Switches within 1.5 s of the previous one are ignored. Any id other than 0 to 5 still plays
 	/// the sound and effect and restarts the timer, but changes no model.

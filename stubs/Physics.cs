@@ -1,0 +1,93 @@
+// Stand-in for Unity 4's physics, kept plain: rigidbodies fall and move by their velocity, static
+// colliders (the ground) stop them, axis-aligned box colliders raise OnTriggerEnter.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+	public class Rigidbody : Component {
+		public Vector3 velocity = Vector3.zero;
+		public bool useGravity = true, isKinematic;
+		public float mass = 1;
+
+		public void AddForce(Vector3 force) {
+			velocity = velocity + force / mass * Time.fixedDeltaTime;
+		}
+	}
+
+	public class Collider : Component {
+		public bool isTrigger;
+		public bool enabled { get { return on; } set { on = value; } }
+
+		internal bool Live { get { return on && !destroyed && gameObject.inScene && gameObject.activeInHierarchy; } }
+		internal virtual bool Overlaps(Collider other, Vector3 shift) { return false; }
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center = Vector3.zero, size = Vector3.one;
+
+		void Bounds(Vector3 shift, out Vector3 min, out Vector3 max) {
+			Vector3 scale = transform.lossyScale;
+			Vector3 mid = transform.position + Vector3.Scale(center, scale) + shift;
+			Vector3 half = Vector3.Scale(size, scale) / 2;
+			half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
+			min = mid - half;
+			max = mid + half;
+		}
+
+		internal override bool Overlaps(Collider other, Vector3 shift) {
+			BoxCollider box = other as BoxCollider;
+			if (box == null) return false;
+			Vector3 aMin, aMax, bMin, bMax;
+			Bounds(shift, out aMin, out aMax);
+			box.Bounds(Vector3.zero, out bMin, out bMax);
+			return aMin.x < bMax.x && bMin.x < aMax.x && aMin.y < bMax.y && bMin.y < aMax.y && aMin.z < bMax.z && bMin.z < aMax.z;
+		}
+	}
+
+	public static class Physics {
+		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		internal static HashSet<int> ignored = new HashSet<int>();
+		internal static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) {
+			int key = System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2);
+			if (ignore) ignored.Add(key); else ignored.Remove(key);
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
+			return ignored.Contains(System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2));
+		}
+
+		static bool HasBody(GameObject g) {
+			for (Transform t = g.transform; t != null; t = t.parent) if (t.GetComponent<Rigidbody>() != null) return true;
+			return false;
+		}
+
+		internal static void Step() {
+			List<Collider> colliders = PlayerLoop.SceneObjects().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToList();
+			List<Rigidbody> bodies = PlayerLoop.SceneObjects().SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
+			List<Collider> solid = colliders.Where(c => !c.isTrigger && !HasBody(c.gameObject)).ToList();
+			foreach (Rigidbody body in bodies) {
+				if (body.isKinematic) continue;
+				if (body.useGravity) body.velocity = body.velocity + gravity * Time.fixedDeltaTime;
+				Vector3 move = body.velocity * Time.fixedDeltaTime;
+				if (move.magnitude == 0) continue;
+				Collider[] own = body.GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger).ToArray();
+				if (own.Any(c => solid.Any(s => c.Overlaps(s, move)))) body.velocity = Vector3.zero;
+				else body.transform.position = body.transform.position + move;
+			}
+			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+			foreach (Rigidbody body in bodies)
+				foreach (Collider c in body.GetComponentsInChildren<Collider>().Where(c => c.Live))
+					foreach (Collider trigger in colliders.Where(t => t.isTrigger && t.Live && t.transform.root != body.transform.root))
+						if (c.Live && trigger.Live && c.Overlaps(trigger, Vector3.zero)) {
+							KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(c, trigger);
+							now.Add(pair);
+							if (touching.Contains(pair)) continue;
+							c.gameObject.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
+							trigger.gameObject.SendMessage("OnTriggerEnter", c, SendMessageOptions.DontRequireReceiver);
+						}
+			touching = now;
+		}
+	}
+}

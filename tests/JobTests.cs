@@ -62,7 +62,7 @@ public class JobTests : GameTest {
 		Run("peer Bob", "wait 1.1");
 		var screen = Screen();
 		int at = screen.IndexOf("PILOTS: 2/10");
-		Assert.Equal(new[] { "Ace", "Bob" }, screen.Skip(at + 1).Take(2));
+		Assert.Equal(new[] { "Ace RGBA(1.000, 0.920, 0.016, 1.000)", "Bob" }, screen.Skip(at + 1).Take(2));
 		Assert.Equal(8, screen.Count(l => l == "--"));
 		Assert.Contains("2 Online", screen);
 	}

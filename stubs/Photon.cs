@@ -316,7 +316,8 @@ public static class PhotonServer {
 
 	static GameObject Plane(string name) {
 		GameObject plane;
-		if (InMyRoom(name) != null && planes.TryGetValue(name, out plane) && plane != null) return plane;
+		if (InMyRoom(name) == null) return null;
+		if (planes.TryGetValue(name, out plane) && plane != null) return plane;
 		Console.WriteLine("[photon] " + name + " has no plane here");
 		return null;
 	}

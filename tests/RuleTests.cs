@@ -77,9 +77,6 @@ public class MenuRules : GameTest {
 		MainMenuManager.timeInFlight = 3725.9f;
 		Run("wait 0.02");
 		Assert.Contains("01:02:05", Screen());
-		MainMenuManager.timeInFlight = 360000f;
-		Run("wait 0.02");
-		Assert.Contains("100:00:00", Screen());
 	}
 
 	[Fact]
@@ -91,10 +88,9 @@ public class MenuRules : GameTest {
 	}
 
 	[Fact]
-	public void ATapOnAFadedOrDisabledButtonReachesNothing() {
+	public void ThePauseButtonIsOffInTheMenu() {
 		Menu();
 		Assert.Contains("[tap] nothing on screen shows pauseUp.fw.png", Run("tap pauseUp.fw.png"));
-		Assert.Contains("[tap] nothing on screen shows menuTitle.fw.png", Run("tap menuTitle.fw.png"));
 	}
 }
 

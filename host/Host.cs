@@ -39,9 +39,9 @@ public static class Host {
 			foreach (string shown in Screen()) Console.WriteLine(shown);
 			return;
 		case "tap":
-			float value;
+			float value = 0;
 			bool hasValue = w.Length > 2 && float.TryParse(w[w.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
-			PlayerLoop.Tap(string.Join(" ", w.Skip(1).Take(w.Length - (hasValue ? 2 : 1))), hasValue ? Number(w[w.Length - 1]) : (float?)null);
+			PlayerLoop.Tap(string.Join(" ", w.Skip(1).Take(w.Length - (hasValue ? 2 : 1))), hasValue ? value : (float?)null);
 			break;
 		case "type":
 			PlayerLoop.Type(line.Trim().Substring(4).Trim());

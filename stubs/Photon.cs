@@ -150,12 +150,13 @@ public static class PhotonNetwork {
 		if (offlineMode) { offlineMode = false; state = PeerState.Disconnected; return; }
 		if (!connected && !connecting) return;
 		Drop();
-		Later(() => Callback("OnDisconnectedFromPhoton"));
 	}
 
+	// The connection ends: the room is left, and OnDisconnectedFromPhoton follows.
 	internal static void Drop() {
 		LeaveRoomNow();
 		state = PeerState.Disconnected;
+		Later(() => Callback("OnDisconnectedFromPhoton"));
 	}
 
 	public static void JoinLobby() {
@@ -262,8 +263,7 @@ public static class PhotonNetwork {
 	}
 
 	internal static void Serialize(PhotonView view, PhotonStream stream) {
-		MethodInfo m = view.observed.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		PlayerLoop.Invoke(view.observed, m, new object[] { stream, new PhotonMessageInfo { sender = view.owner } });
+		PlayerLoop.Call((MonoBehaviour)view.observed, "OnPhotonSerializeView", stream, new PhotonMessageInfo { sender = view.owner });
 	}
 }
 
@@ -288,7 +288,6 @@ public static class PhotonServer {
 		up = false;
 		if (!PhotonNetwork.connected || PhotonNetwork.offlineMode) return;
 		PhotonNetwork.Drop();
-		PhotonNetwork.Later(() => PhotonNetwork.Callback("OnDisconnectedFromPhoton"));
 	}
 
 	// A pilot joins the local pilot's room, or opens one of its own.

@@ -49,13 +49,16 @@ namespace UnityEngine {
 		internal static HashSet<int> ignored = new HashSet<int>();
 		internal static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
+		static int LayerPair(int layer1, int layer2) {
+			return System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2);
+		}
+
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) {
-			int key = System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2);
-			if (ignore) ignored.Add(key); else ignored.Remove(key);
+			if (ignore) ignored.Add(LayerPair(layer1, layer2)); else ignored.Remove(LayerPair(layer1, layer2));
 		}
 
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
-			return ignored.Contains(System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2));
+			return ignored.Contains(LayerPair(layer1, layer2));
 		}
 
 		static bool HasBody(GameObject g) {

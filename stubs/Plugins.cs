@@ -49,8 +49,12 @@ namespace PreviewLabs {
 
 		public static void Flush() {
 			Get("");
-			File.WriteAllLines(FilePath, values.Select(p => Uri.EscapeDataString(p.Key) + ":" + p.Value.GetType().Name.Replace("Int32", "int").Replace("Single", "float").Replace("Boolean", "bool").Replace("String", "string")
+			File.WriteAllLines(FilePath, values.Select(p => Uri.EscapeDataString(p.Key) + ":" + Kind(p.Value)
 				+ ":" + Uri.EscapeDataString(Convert.ToString(p.Value, CultureInfo.InvariantCulture))));
+		}
+
+		static string Kind(object value) {
+			return value is int ? "int" : value is float ? "float" : value is bool ? "bool" : "string";
 		}
 	}
 }

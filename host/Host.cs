@@ -90,9 +90,11 @@ public static class Host {
 		return text;
 	}
 
-	// What the screen shows, with a line for each plane.
+	// What the screen shows, with a line for the spawn wall and each plane.
 	public static List<string> Screen() {
 		List<string> lines = PlayerLoop.ScreenLines();
+		GameObject wall = GameObject.Find("SpawnWall");
+		if (wall != null) lines.Add("[wall] SpawnWall " + (wall.GetComponent<SpawnWall>().impassable.activeSelf ? "closed" : "open"));
 		foreach (GameObject g in PlayerLoop.SceneObjects().ToArray()) {
 			PhotonAirplane plane = g.GetComponent<PhotonAirplane>();
 			if (plane == null) continue;

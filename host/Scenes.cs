@@ -62,6 +62,7 @@ public static class Scenes {
 		SpawnWall spawnWall = wall.AddComponent<SpawnWall>();
 		spawnWall.passable = Make("Passable", wall.transform.position, wall);
 		spawnWall.impassable = Make("Impassable", wall.transform.position, wall);
+		Box(spawnWall.impassable, new Vector3(20, 20, 2), false);
 		Box(wall, new Vector3(20, 20, 2), true);
 		Make("Exploder2", Vector3.zero).AddComponent<ExploderObject>();
 		Box(Make("Ground", new Vector3(0, -5, 0)), new Vector3(2000, 10, 2000), false);

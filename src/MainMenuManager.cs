@@ -1267,7 +1267,7 @@ public class MainMenuManager : MonoBehaviour
         if (settingsMode)
         {
             Debug.Log("Close Settings");
-            GA.API.Design.NewEvent("Settings:Open");
+            GA.API.Design.NewEvent("Settings:Close");
             settingsMode = false;
             fadeOutSettings();
             // The play button returns after the settings' 0.3 s fade-out.
@@ -1276,7 +1276,7 @@ public class MainMenuManager : MonoBehaviour
         else
         {
             Debug.Log("Open Settings");
-            GA.API.Design.NewEvent("Settings:Close");
+            GA.API.Design.NewEvent("Settings:Open");
             settingsMode = true;
             fadeOutLevelTrigger();
             // The settings panel fades in only after the play button's 0.3 s fade-out, so the two

@@ -290,11 +290,11 @@ public static class PhotonServer {
 		PhotonNetwork.Drop();
 	}
 
-	// A pilot joins the local pilot's room, or opens one of its own.
+	// A pilot joins the local pilot's room; outside one, the newest room with a free seat, else a new one.
 	public static void Peer(string name) {
 		PhotonPlayer p = new PhotonPlayer { ID = nextPlayerID++, name = name };
 		peers[name] = p;
-		Room r = PhotonNetwork.room;
+		Room r = PhotonNetwork.room ?? rooms.LastOrDefault(o => o.playerCount < o.maxPlayers);
 		if (r == null || r.playerCount >= r.maxPlayers) {
 			r = new Room { name = "room" + nextRoom++, maxPlayers = 10 };
 			rooms.Add(r);

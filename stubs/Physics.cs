@@ -1,5 +1,6 @@
 // Stand-in for Unity 4's physics, kept plain: rigidbodies fall and move by their velocity, static
-// colliders (the ground) stop them, axis-aligned box colliders raise OnTriggerEnter.
+// colliders (the ground) and kinematic bodies stop them with OnCollisionEnter, axis-aligned box
+// colliders raise OnTriggerEnter.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -44,10 +45,15 @@ namespace UnityEngine {
 		}
 	}
 
+	public class Collision {
+		public GameObject gameObject;
+	}
+
 	public static class Physics {
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		internal static HashSet<int> ignored = new HashSet<int>();
 		internal static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+		internal static HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();
 
 		static int LayerPair(int layer1, int layer2) {
 			return System.Math.Min(layer1, layer2) * 32 + System.Math.Max(layer1, layer2);
@@ -61,24 +67,37 @@ namespace UnityEngine {
 			return ignored.Contains(LayerPair(layer1, layer2));
 		}
 
-		static bool HasBody(GameObject g) {
-			for (Transform t = g.transform; t != null; t = t.parent) if (t.GetComponent<Rigidbody>() != null) return true;
-			return false;
+		static Rigidbody Body(GameObject g) {
+			Rigidbody body = null;
+			for (Transform t = g.transform; t != null && body == null; t = t.parent) body = t.GetComponent<Rigidbody>();
+			return body;
+		}
+
+		// Solid to a moving collider: a non-trigger collider of another object with no body or a
+		// kinematic one, unless their layers ignore each other.
+		static bool Solid(Collider s, Collider c) {
+			Rigidbody body = Body(s.gameObject);
+			return !s.isTrigger && s.transform.root != c.transform.root && (body == null || body.isKinematic)
+				&& !GetIgnoreLayerCollision(s.gameObject.layer, c.gameObject.layer);
 		}
 
 		internal static void Step() {
 			List<Collider> colliders = PlayerLoop.SceneObjects().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToList();
 			List<Rigidbody> bodies = PlayerLoop.SceneObjects().SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
-			List<Collider> solid = colliders.Where(c => !c.isTrigger && !HasBody(c.gameObject)).ToList();
+			HashSet<KeyValuePair<Collider, Collider>> stops = new HashSet<KeyValuePair<Collider, Collider>>();
 			foreach (Rigidbody body in bodies) {
 				if (body.isKinematic) continue;
 				if (body.useGravity) body.velocity = body.velocity + gravity * Time.fixedDeltaTime;
 				Vector3 move = body.velocity * Time.fixedDeltaTime;
-				if (move.magnitude == 0) continue;
-				Collider[] own = body.GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger).ToArray();
-				if (own.Any(c => solid.Any(s => c.Overlaps(s, move)))) body.velocity = Vector3.zero;
-				else body.transform.position = body.transform.position + move;
+				List<KeyValuePair<Collider, Collider>> hits = body.GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger)
+					.SelectMany(c => colliders.Where(s => Solid(s, c) && c.Overlaps(s, move)).Select(s => new KeyValuePair<Collider, Collider>(c, s))).ToList();
+				if (hits.Count == 0) { body.transform.position = body.transform.position + move; continue; }
+				body.velocity = Vector3.zero;
+				foreach (KeyValuePair<Collider, Collider> hit in hits)
+					if (stops.Add(hit) && !contacts.Contains(hit))
+						body.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = hit.Value.gameObject }, SendMessageOptions.DontRequireReceiver);
 			}
+			contacts = stops;
 			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
 			foreach (Rigidbody body in bodies)
 				foreach (Collider c in body.GetComponentsInChildren<Collider>().Where(c => c.Live))

@@ -32,7 +32,7 @@ namespace UnityEngine {
 			Random.rng = new System.Random(1);
 			Screen.width = 1136; Screen.height = 640;
 			AudioListener.volume = 1;
-			Physics.ignored.Clear(); Physics.touching.Clear();
+			Physics.ignored.Clear(); Physics.touching.Clear(); Physics.contacts.Clear();
 			PreviewLabs.PlayerPrefs.loaded = false;
 			PhotonServer.Reset();
 		}
@@ -172,10 +172,10 @@ namespace UnityEngine {
 		}
 
 		public static void Frame() {
-			Physics.Step();
 			MonoBehaviour[] live = Behaviours();
 			foreach (MonoBehaviour b in live)
 				if (!b.started && Live(b)) { b.started = true; Call(b, "Start"); }
+			Physics.Step();
 			foreach (MonoBehaviour b in live)
 				if (b.started && Live(b)) Call(b, "Update");
 			foreach (Routine r in routines.ToArray()) {
@@ -197,6 +197,10 @@ namespace UnityEngine {
 			List<KeyValuePair<int, bool>> due = loads;
 			loads = new List<KeyValuePair<int, bool>>();
 			foreach (KeyValuePair<int, bool> load in due) LoadLevel(load.Key, load.Value);
+			// Quitting destroys every object at the end of that frame, so OnDisable runs.
+			if (quit)
+				foreach (GameObject g in objects.ToArray())
+					if (g.transform.parent == null) Remove(g);
 			frame++;
 		}
 

@@ -98,6 +98,7 @@ public static class CFX_SpawnSystem {
 	public static GameObject GetNextObject(GameObject sourceObj, bool activateObject = true) {
 		GameObject effect = (GameObject)UnityEngine.Object.Instantiate(sourceObj, Vector3.zero, Quaternion.identity);
 		effect.SetActive(activateObject);
+		Console.WriteLine("[effect] " + sourceObj.name);
 		return effect;
 	}
 }

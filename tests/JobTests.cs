@@ -20,12 +20,14 @@ public class JobTests : GameTest {
 	}
 
 	[Fact]
-	public void MatchmakingOpensARoomOfTenWhenNoneIsOpen() {
+	public void MatchmakingOpensARoomOfTenWhenNoneHasAFreeSeat() {
 		Start();
-		string printed = Run("wait 0.2");
+		Run("server down", "wait 0.1", "type Ace");
+		Run(Enumerable.Range(1, 10).Select(i => "peer P" + i).ToArray());
+		string printed = Run("server up", "wait 10");
 		Assert.Contains("OnPhotonRandomJoinFailed", printed);
 		Assert.Contains("OnCreatedRoom", printed);
-		Assert.True(PhotonNetwork.inRoom);
+		Assert.Equal("room2", PhotonNetwork.room.name);
 		Assert.Equal(10, PhotonNetwork.room.maxPlayers);
 	}
 
@@ -70,7 +72,7 @@ public class JobTests : GameTest {
 	[Fact]
 	public void SettingsAreSavedAndApplied() {
 		Menu();
-		Run("tap settings.fw.png", "wait 0.7");
+		Assert.Contains("[GA] Settings:Open", Run("tap settings.fw.png", "wait 0.7"));
 		Run("tap sliderTop.fw.png 0.3", "tap touchOff.fw.png", "tap musicOn.fw.png", "tap soundOn.fw.png");
 		Assert.Equal(0.3f, InputMobile.tiltSensitivity);
 		Assert.Contains("Controls:bool:True", Prefs());
@@ -78,11 +80,13 @@ public class JobTests : GameTest {
 		Assert.Contains("Sound:bool:True", Prefs());
 		Assert.True(Find("MainCamera").audio.mute);
 		Assert.Equal(0, AudioListener.volume);
-		Run("tap settings.fw.png", "wait 0.7");
+		Assert.Contains("[GA] Settings:Close", Run("tap settings.fw.png", "wait 0.7"));
 		Assert.DoesNotContain(Screen(), l => l.Contains("slider"));
 		Assert.Contains("[sprite] playButton.fw.png", Screen());
 		Run("pause");
 		Assert.Contains("TiltSensitivity:float:0.3", Prefs());
+		Run("resume", "tap settings.fw.png", "wait 0.7", "tap sliderTop.fw.png 0.4", "key escape");
+		Assert.Contains("TiltSensitivity:float:0.4", Prefs());
 	}
 
 	[Fact]
@@ -108,19 +112,20 @@ public class JobTests : GameTest {
 	}
 
 	[Fact]
-	public void LocalPlaneIsHeldUntilLaunchThenFallsUnderTheSpeedCap() {
+	public void LocalPlaneIsHeldUntilLaunchFallsUnderTheSpeedCapAndMeetsOtherPlanesFiveSecondsLater() {
 		Fly();
 		Vector3 spawn = Plane.transform.position;
 		Assert.False(Plane.rigidbody.useGravity);
-		Assert.True(Physics.GetIgnoreLayerCollision(12, 12));
-		Run("wait 0.5");
+		Run("peer Bob", "peer Bob spawn 0 60 0", "wait 0.46");
 		Assert.Equal(spawn, Plane.transform.position);
 		Run("wait 0.2");
 		Assert.True(Plane.rigidbody.useGravity);
-		Run("wait 3");
-		Assert.InRange(Plane.rigidbody.velocity.magnitude, 7, 8);
-		Run("wait 2.5");
-		Assert.False(Physics.GetIgnoreLayerCollision(12, 12));
+		Assert.DoesNotContain("[effect]", Run("wait 2", "move 0 60 0", "wait 0.1"));
+		Run("wait 0.9");
+		Assert.InRange(Plane.rigidbody.velocity.magnitude, 7.8f, 8.4f);
+		string printed = Run("wait 2.4", "move 0 60 0");
+		Assert.Contains("[effect] MediumHitEffect", printed);
+		Assert.Contains("[photon] RPC MedDamageEffect() to others", printed);
 	}
 
 	[Fact]
@@ -237,24 +242,31 @@ public class JobTests : GameTest {
 	}
 
 	[Fact]
-	public void StarManagerCountsEveryStar() {
-		Start();
-		Run("wait 0.1");
-		Assert.Equal(4, Find("StarManager").GetComponent<StarManager>().totalStars);
+	public void StarsAreCountedAndCollectedWithTheirEffects() {
+		Fly();
+		StarManager stars = Find("StarManager").GetComponent<StarManager>();
+		Assert.Equal(4, stars.totalStars);
+		string printed = Run("wait 1", "move 0 20 30", "move 10 20 30", "move 20 20 30", "move 0 20 60");
+		Assert.Contains("[effect] StarHitYellowEffect\n[photon] RPC StarYellowCollide((20.0, 20.0, 30.0)) to others", printed);
+		Assert.Contains("[effect] StarHitPurpleEffect\n[photon] RPC StarPurpleCollide((0.0, 20.0, 60.0)) to others", printed);
+		Assert.Equal(3, stars.collectedYellowStars);
+		Assert.Equal(1, stars.collectedPurpleStars);
+		Assert.DoesNotContain("[effect]", Run("move 0 20 30", "wait 0.1"));
+		Assert.Equal(3, stars.collectedYellowStars);
 	}
 
 	[Fact]
 	public void SpawnWallClosesAfterACrossingAndOpensOnHold() {
-		Fly();
-		SpawnWall wall = Find("SpawnWall").GetComponent<SpawnWall>();
-		Run("wait 1", "move 0 10 -20", "wait 0.9");
-		Assert.True(wall.passable.activeSelf);
+		Menu();
+		Run("peer Bob", "peer Bob spawn 0 10 -20", "wait 1.1");
+		Assert.Contains("[wall] SpawnWall open", Screen());
+		Run("tap playButton.fw.png", "wait 1.7", "move 0 10 -20", "wait 0.9");
+		Assert.Contains("[wall] SpawnWall open", Screen());
 		Run("wait 0.2");
-		Assert.False(wall.passable.activeSelf);
-		Assert.True(wall.impassable.activeSelf);
+		Assert.Contains("[wall] SpawnWall closed", Screen());
+		Assert.Equal(Vector3.zero, Plane.rigidbody.velocity);
 		Run("tap pauseUp.fw.png", "wait 0.1");
-		Assert.True(wall.passable.activeSelf);
-		Assert.False(wall.impassable.activeSelf);
+		Assert.Contains("[wall] SpawnWall open", Screen());
 	}
 
 	[Fact]
@@ -273,8 +285,8 @@ public class JobTests : GameTest {
 	[Fact]
 	public void RoomListShowsTheStateAndEachRoom() {
 		Start(3);
-		Run("peer Bob", "wait 0.1");
+		Run("peer A", "peer B", "peer C", "wait 0.1");
 		Assert.Contains("JoinedLobby", Screen());
-		Assert.Contains("room1 1/10", Screen());
+		Assert.Contains("room1 3/10", Screen());
 	}
 }

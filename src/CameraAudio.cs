@@ -3,22 +3,28 @@ using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 public class CameraAudio : MonoBehaviour {
 
-	// The saved flags are true when off, as the settings buttons read them.
 	void Start () {
-		audio.mute = PlayerPrefs.GetBool("Music");
-		AudioListener.volume = PlayerPrefs.GetBool("Sound") ? 0f : 1f;
+		Apply();
 		audio.Play();
 	}
 
 	void toggleMusic () {
-		PlayerPrefs.SetBool("Music", !PlayerPrefs.GetBool("Music"));
-		PlayerPrefs.Flush();
-		audio.mute = PlayerPrefs.GetBool("Music");
+		Toggle("Music");
 	}
 
 	void toggleSound () {
-		PlayerPrefs.SetBool("Sound", !PlayerPrefs.GetBool("Sound"));
+		Toggle("Sound");
+	}
+
+	void Toggle (string flag) {
+		PlayerPrefs.SetBool(flag, !PlayerPrefs.GetBool(flag));
 		PlayerPrefs.Flush();
+		Apply();
+	}
+
+	// The saved flags are true when off, as the settings buttons read them.
+	void Apply () {
+		audio.mute = PlayerPrefs.GetBool("Music");
 		AudioListener.volume = PlayerPrefs.GetBool("Sound") ? 0f : 1f;
 	}
 }

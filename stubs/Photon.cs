@@ -179,8 +179,7 @@ public static class PhotonNetwork {
 	public static void CreateRoom(string roomName, RoomOptions options, TypedLobby lobby) {
 		Later(() => {
 			if (!connected || offlineMode || inRoom) return;
-			Room created = new Room { name = roomName ?? "room" + PhotonServer.nextRoom++, maxPlayers = options.maxPlayers };
-			PhotonServer.rooms.Add(created);
+			Room created = PhotonServer.Open(roomName, options.maxPlayers);
 			Callback("OnCreatedRoom");
 			Join(created);
 		});
@@ -295,15 +294,19 @@ public static class PhotonServer {
 		PhotonPlayer p = new PhotonPlayer { ID = nextPlayerID++, name = name };
 		peers[name] = p;
 		Room r = PhotonNetwork.room ?? rooms.LastOrDefault(o => o.playerCount < o.maxPlayers);
-		if (r == null || r.playerCount >= r.maxPlayers) {
-			r = new Room { name = "room" + nextRoom++, maxPlayers = 10 };
-			rooms.Add(r);
-		}
+		if (r == null || r.playerCount >= r.maxPlayers) r = Open(null, 10);
 		r.players.Add(p);
 		Console.WriteLine("[photon] " + name + " joins " + r.name);
 		if (r == PhotonNetwork.room)
 			foreach (object[] b in r.buffered)
 				Console.WriteLine("[photon] " + name + " gets buffered RPC " + b[1] + "(" + string.Join(", ", (object[])b[2]) + ")");
+	}
+
+	// A new room on the server, named roomN when no name is given.
+	internal static Room Open(string name, int maxPlayers) {
+		Room r = new Room { name = name ?? "room" + nextRoom++, maxPlayers = maxPlayers };
+		rooms.Add(r);
+		return r;
 	}
 
 	static PhotonPlayer InMyRoom(string name) {

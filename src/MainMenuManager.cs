@@ -270,6 +270,7 @@ public class MainMenuManager : MonoBehaviour
         {
             whiteTxt.a += Time.deltaTime * 0.3f;
             blackTxt.a += Time.deltaTime * 0.3f;
+            yield return null;
         }
         whiteTxt.a = 1.0f;
         blackTxt.a = 1.0f;
@@ -293,6 +294,7 @@ public class MainMenuManager : MonoBehaviour
         while (redTxt.a < 1.0f)
         {
             redTxt.a += Time.deltaTime * 0.3f;
+            yield return null;
         }
         redTxt.a = 1.0f;
 
@@ -315,6 +317,7 @@ public class MainMenuManager : MonoBehaviour
         while (infoTxt.a < 1.0f)
         {
             infoTxt.a += Time.deltaTime * 0.3f;
+            yield return null;
         }
         infoTxt.a = 1.0f;
 
@@ -1013,7 +1016,7 @@ public class MainMenuManager : MonoBehaviour
             // flying
             timeInFlight += Time.deltaTime;
 
-            if (Input.GetKeyDown(KeyCode.Escape) && Time.time > timeBetweenBackButton)
+            if (Input.GetKeyDown(KeyCode.Escape) && Time.time > timeBetweenBackButton && currentPlane != null)
             {
                 // pause the game
                 timeBetweenBackButton = Time.time + 1f;

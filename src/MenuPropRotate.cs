@@ -15,7 +15,7 @@ public class MenuPropRotate : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		angle += Time.deltaTime * speed % 360f;
+		angle = (angle + Time.deltaTime * speed) % 360f;
 		transform.localEulerAngles = new Vector3 (0.0f, 0.0f, angle);
 	}
 }

@@ -623,8 +623,8 @@ public class PhotonAirplane : MonoBehaviour
 	}
 
 	/// <summary>
-	/// OnDisable and OnApplicationPause both remove the on-screen joystick, but only for the local
-	/// plane with joystick controls on.
+	/// OnDisable and a pause (not a resume) both remove the on-screen joystick, but only for the
+	/// local plane with joystick controls on.
 	/// </summary>
 	void OnDisable ()
 	{
@@ -639,7 +639,7 @@ public class PhotonAirplane : MonoBehaviour
 
 	void OnApplicationPause (bool paused)
 	{
-		if(MainMenuManager.joystickControls == true)
+		if(paused && MainMenuManager.joystickControls == true)
 		{
 			if(photonView.isMine || OfflineWhenSpawned) 
 			{

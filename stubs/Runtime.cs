@@ -96,11 +96,11 @@ namespace UnityEngine {
 	public static class GUI {
 		public static GUISkin skin = new GUISkin();
 
-		// Text in a colour other than white is shown with that colour.
+		// Text in a colour other than opaque white is shown with that colour.
 		internal static void Draw(string text, GUIStyle style) {
 			Color c = style.normal.textColor;
 			if (c.a <= 0) return;
-			PlayerLoop.shown.Add(text + (c.r < 1 || c.g < 1 || c.b < 1 ? " " + c : ""));
+			PlayerLoop.shown.Add(text + (c.r < 1 || c.g < 1 || c.b < 1 || c.a < 1 ? " " + c : ""));
 		}
 
 		public static void Label(Rect position, string text, GUIStyle style) { Draw(text, style); }

@@ -62,6 +62,8 @@ public class JobTests : GameTest {
 	public void MenuListsThePilotsAndTheOnlineCount() {
 		Menu();
 		Run("peer Bob", "wait 1.1");
+		Assert.Contains(Screen(), l => l.StartsWith("2 Online RGBA(1.000, 1.000, 1.000, 0."));
+		Run("wait 1");
 		var screen = Screen();
 		int at = screen.IndexOf("PILOTS: 2/10");
 		Assert.Equal(new[] { "Ace RGBA(1.000, 0.920, 0.016, 1.000)", "Bob" }, screen.Skip(at + 1).Take(2));
@@ -170,6 +172,9 @@ public class JobTests : GameTest {
 		Assert.DoesNotContain("[sprite] playButton.fw.png", Screen());
 		Run("wait 0.2");
 		Assert.Contains("[sprite] playButton.fw.png", Screen());
+		Assert.Contains(Screen(), l => l.StartsWith("[button] Ace RGBA(1.000, 1.000, 1.000, 0.0"));
+		Run("wait 3.4");
+		Assert.Contains("[button] Ace", Screen());
 	}
 
 	[Fact]
@@ -197,6 +202,8 @@ public class JobTests : GameTest {
 		Assert.Contains("OnDisconnectedFromPhoton", printed);
 		Run("resume", "wait 10.1");
 		Assert.True(PhotonNetwork.inRoom);
+		Run("tap playButton.fw.png", "pause", "wait 0.7", "resume");
+		Assert.Contains(Screen(), l => l.StartsWith("[texture] JoystickTop"));
 	}
 
 	[Fact]

@@ -335,38 +335,38 @@ public class MainMenuManager : MonoBehaviour
             // GUI.skin can only be used inside OnGUI.
             styleError = new GUIStyle(GUI.skin.label);
 			styleError.alignment = TextAnchor.MiddleLeft;
-            styleError.fontSize = (int)(Screen.width/75);
+            styleError.fontSize = Screen.width / 75;
              styleError.font = moire;
 
             styleInfo = new GUIStyle(GUI.skin.label);
             styleInfo.alignment = TextAnchor.MiddleLeft;
-            styleInfo.fontSize = (int)(Screen.width/45);
+            styleInfo.fontSize = Screen.width / 45;
             styleInfo.font = moire;
 
             styleName = new GUIStyle(GUI.skin.label);
             styleName.alignment = TextAnchor.MiddleLeft;
-            styleName.fontSize = (int)(Screen.width/28);
+            styleName.fontSize = Screen.width / 28;
             styleName.font = moire;
 
             serverInfo = new GUIStyle(GUI.skin.label);
             serverInfo.alignment = TextAnchor.MiddleCenter;
-            serverInfo.fontSize = (int)(Screen.width/85);
+            serverInfo.fontSize = Screen.width / 85;
             serverInfo.font = moire;
 
             timeStyle = new GUIStyle(GUI.skin.label);
             timeStyle.alignment = TextAnchor.MiddleCenter;
-            timeStyle.fontSize = (int)(Screen.width/30);
+            timeStyle.fontSize = Screen.width / 30;
             timeStyle.font = moire;
 
             nameListStyle = new GUIStyle(GUI.skin.label);
             nameListStyle.alignment = TextAnchor.MiddleLeft;
             nameListStyle.font = moire;
-            nameListStyle.fontSize = (int)(Screen.width / 75);
+            nameListStyle.fontSize = Screen.width / 75;
 
             pilotLocalStyle = new GUIStyle(GUI.skin.label);
             pilotLocalStyle.alignment = TextAnchor.MiddleLeft;
             pilotLocalStyle.font = moire;
-            pilotLocalStyle.fontSize = (int)(Screen.width / 75);
+            pilotLocalStyle.fontSize = Screen.width / 75;
             pilotLocalStyle.normal.textColor = yellowTxt;
 
 
@@ -676,7 +676,7 @@ public class MainMenuManager : MonoBehaviour
 
 		// This ratio is read once. Every layout branch below and in OnGUI compares against it, so
 		// a screen rotation after Start keeps the first layout.
-		screenRatio = (float)Screen.width / (float)Screen.height;
+		screenRatio = (float)Screen.width / Screen.height;
 
 		whiteTxt = Color.white;
 		whiteTxt.a = 1f;
@@ -710,11 +710,11 @@ public class MainMenuManager : MonoBehaviour
         // Height scales by width too, so the art keeps its proportions.
         if (Screen.width < 2048)
         {
-            scaleVector = new Vector3((float)Screen.width / (float)1024, (float)Screen.width / (float)1024, 1f);
+            scaleVector = new Vector3(Screen.width / 1024f, Screen.width / 1024f, 1f);
         }
         else
         {
-            scaleVector = new Vector3((float)Screen.width / (float)2048, (float)Screen.width / (float)2048, 1f);
+            scaleVector = new Vector3(Screen.width / 2048f, Screen.width / 2048f, 1f);
         }
 
 		// Initialise buttons
@@ -1411,7 +1411,7 @@ public class MainMenuManager : MonoBehaviour
 
         // The int overload of Random.Range excludes the upper bound, so rand is 1 to 6 and picks
         // one of the six spawn areas with equal chance.
-        int rand = (int)UnityEngine.Random.Range(1, 7);
+        int rand = UnityEngine.Random.Range(1, 7);
         switch (rand)
         {
             case 1:

@@ -955,8 +955,7 @@ public class MainMenuManager : MonoBehaviour
     private void setupStateStringArrays(string key, string[] Ups, string[] Downs)
     {
         // This flag is only read here. Toggling it is done by the switch handlers.
-        bool result = PlayerPrefs.GetBool(key);
-        if (result)
+        if (PlayerPrefs.GetBool(key))
         {
             flipStringArray(Ups);
             flipStringArray(Downs);
@@ -1311,9 +1310,7 @@ public class MainMenuManager : MonoBehaviour
         audio.Play();
         // The new value comes from the stored preference rather than joystickControls. The stored
         // value is what the button art was built from, so the two stay in step.
-        bool result = PlayerPrefs.GetBool("Controls");
-
-        if( !result )
+        if( !PlayerPrefs.GetBool("Controls") )
         {
             joystickControls = true;
             PlayerPrefs.SetBool("Controls", true );
@@ -1441,14 +1438,14 @@ public class MainMenuManager : MonoBehaviour
         {
             // The spawn point is jittered by up to 3 units in any direction, so planes that pick
             // the same area do not start inside each other.
-            currentPlane = PhotonNetwork.Instantiate(plane, selectedSpawnPoint.transform.position + (UnityEngine.Random.insideUnitSphere * 3f), selectedSpawnPoint.transform.rotation, 0);
+            currentPlane = PhotonNetwork.Instantiate(plane, selectedSpawnPoint.position + (UnityEngine.Random.insideUnitSphere * 3f), selectedSpawnPoint.rotation, 0);
             // The networked plane is named after the Photon player ID. That gives each pilot's
             // object a distinct name in a shared room.
-            currentPlane.name = "" + PhotonNetwork.player.ID;
+            currentPlane.name = PhotonNetwork.player.ID.ToString();
         }
         else
         {
-            currentPlane = UnityEngine.Object.Instantiate(Resources.Load(plane), selectedSpawnPoint.transform.position + (UnityEngine.Random.insideUnitSphere * 3f), selectedSpawnPoint.transform.rotation) as GameObject;
+            currentPlane = UnityEngine.Object.Instantiate(Resources.Load(plane), selectedSpawnPoint.position + (UnityEngine.Random.insideUnitSphere * 3f), selectedSpawnPoint.rotation) as GameObject;
             // Without a room, the plane is loaded from Resources by the same name and stays local
             // to this device.
             currentPlane.name = "LocalPlayer";

@@ -10,7 +10,7 @@ public class MenuPropRotate : MonoBehaviour {
 	void Start () {
 		// Random start phase so several props on screen don't turn in lockstep.
 		phase = Random.value * 360;
-		angle = 0f + phase;
+		angle = phase;
 	}
 	
 	// Update is called once per frame

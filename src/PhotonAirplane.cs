@@ -114,7 +114,7 @@ public class PhotonAirplane : MonoBehaviour
 			DeactivateAircraft();
 
 			// Remote planes are drawn 1.3 times larger.
-			modelToEnlarge.transform.localScale *= 1.3f;
+			modelToEnlarge.localScale *= 1.3f;
 
 		}
 

@@ -18,8 +18,7 @@ public class LoadScene : MonoBehaviour {
 			Debug.Log("Connecting: "+photonVersion);
 
 			ImmersiveMode.AddCurrentActivity();
-			// -1 is SleepTimeout.NeverSleep.
-			Screen.sleepTimeout = -1;
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 			GASysTracker.SetActive(true);
 			ChartBoostManager.SetActive(true);
 			AdmobManager.SetActive(true);

@@ -16,6 +16,10 @@ namespace UnityEngine {
 		public static int sleepTimeout;
 	}
 
+	public static class SleepTimeout {
+		public const int NeverSleep = -1;
+	}
+
 	public enum KeyCode { None, Escape, Space }
 
 	public static class Input {

@@ -1273,7 +1273,7 @@ public class MainMenuManager : MonoBehaviour
             settingsMode = false;
             fadeOutSettings();
             // The play button returns after the settings' 0.3 s fade-out.
-            StartCoroutine(SettingsDelay2());
+            StartCoroutine(DelayFadeInLevelTrigger());
         }
         else
         {
@@ -1283,17 +1283,17 @@ public class MainMenuManager : MonoBehaviour
             fadeOutLevelTrigger();
             // The settings panel fades in only after the play button's 0.3 s fade-out, so the two
             // never overlap.
-            StartCoroutine(SettingsDelay1());
+            StartCoroutine(DelayFadeInSettings());
         }
     }
 
-    IEnumerator SettingsDelay1()
+    IEnumerator DelayFadeInSettings()
     {
         yield return new WaitForSeconds(0.3f);
         fadeInSettings();
     }
 
-    IEnumerator SettingsDelay2()
+    IEnumerator DelayFadeInLevelTrigger()
     {
         yield return new WaitForSeconds(0.3f);
         fadeInLevelTrigger();

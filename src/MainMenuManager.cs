@@ -1051,7 +1051,7 @@ public class MainMenuManager : MonoBehaviour
         // Flight time is added to the stored total here, before the reset below clears
         // timeInFlight.
         PlayerPrefs.SetFloat("flightTime", PlayerPrefs.GetFloat("flightTime") + timeInFlight);
-        saveInvintory();
+        saveSensitivity();
 
         fadeOutPlay();
 
@@ -1490,7 +1490,7 @@ public class MainMenuManager : MonoBehaviour
         onFlyButton("Airplane1");
     }
 
-    void saveInvintory()
+    void saveSensitivity()
     {
         // The slider writes only to InputMobile, so the value saved is the one InputMobile holds.
         PlayerPrefs.SetFloat("TiltSensitivity", InputMobile.tiltSensitivity);
@@ -1499,12 +1499,12 @@ public class MainMenuManager : MonoBehaviour
 
     private void OnDisable()
     {
-        saveInvintory();
+        saveSensitivity();
     }
 
     void OnApplicationPause(bool paused)
     {
-        saveInvintory();
+        saveSensitivity();
 
         if (paused) 
         {

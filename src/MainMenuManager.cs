@@ -408,7 +408,7 @@ public class MainMenuManager : MonoBehaviour
         {
             // Online Players List
 
-            if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9 (8)
+            if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9
 			{
                 if (!PhotonNetwork.offlineMode)
                 {
@@ -519,7 +519,7 @@ public class MainMenuManager : MonoBehaviour
 			}
 
             // SINGLE PLAYER MODE
-            if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9 (8)
+            if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9
 			{
                 GUI.Label(new Rect(Screen.width * 0.001f, Screen.height * 0.115f, Screen.width * 0.44f, Screen.width * 0.05f), "ERROR: COULD NOT REACH SERVER. SINGLEPLAYER MODE.", styleError);
 				
@@ -550,7 +550,7 @@ public class MainMenuManager : MonoBehaviour
                     GUI.Label(new Rect(Screen.width * 0.8f, Screen.height * 0.116f, Screen.width * 0.26f, Screen.width * 0.02f), totalOnlinePlayers.ToString("n0") + " Online", serverInfo);
                 }
 			}
-			else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3 (8.2)
+			else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3
 			{
                 GUI.Label(new Rect(Screen.width * 0.001f, Screen.height * 0.115f, Screen.width * 0.44f, Screen.width * 0.03f), "ERROR: COULD NOT REACH SERVER. SINGLEPLAYER MODE.", styleError);
 
@@ -577,7 +577,7 @@ public class MainMenuManager : MonoBehaviour
                     GUI.Label(new Rect(Screen.width * 0.8f, Screen.height * 0.118f, Screen.width * 0.26f, Screen.width * 0.02f), totalOnlinePlayers.ToString("n0") + " Online", serverInfo);
                 }
 			}
-			else // other 16:10 (8.5)
+			else // other 16:10
 			{
                 GUI.Label(new Rect(Screen.width * 0.001f, Screen.height * 0.115f, Screen.width * 0.44f, Screen.width * 0.03f), "ERROR: COULD NOT REACH SERVER. SINGLEPLAYER MODE.", styleError);
 
@@ -607,15 +607,15 @@ public class MainMenuManager : MonoBehaviour
         }
         else
         {
-            if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9 (8)
+            if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9
             {
                 GUI.Label(new Rect(Screen.width * 0.82f, Screen.height * 0.91f, Screen.width * 0.18f, Screen.width * 0.05f), FormatTime(timeInFlight), timeStyle);
             }
-            else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3 (8.2)
+            else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3
             {
                 GUI.Label(new Rect(Screen.width * 0.815f, Screen.height * 0.915f, Screen.width * 0.18f, Screen.width * 0.05f), FormatTime(timeInFlight), timeStyle);
             }
-            else // all other 16:10 (8.5)
+            else // all other 16:10
             {
                 GUI.Label(new Rect(Screen.width * 0.82f, Screen.height * 0.935f, Screen.width * 0.18f, Screen.width * 0.05f), FormatTime(timeInFlight), timeStyle);
             }
@@ -819,7 +819,7 @@ public class MainMenuManager : MonoBehaviour
         boostButton.alphaFromTo(0.001f, 0f, 0f, Easing.Linear.easeOut).chain();
         
 
-        if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9 (8)
+        if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9
 		{
             Debug.Log("1");
 			title.positionFromTop( 0.11f, 0f);
@@ -836,7 +836,7 @@ public class MainMenuManager : MonoBehaviour
 
             pauseButton.positionFromTopRight(0.010f, 0.008f);
         }
-		else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3 (8.2)
+		else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3
 		{
             Debug.Log("2");
 			title.positionFromTop( 0.12f, 0f);
@@ -853,7 +853,7 @@ public class MainMenuManager : MonoBehaviour
 
             pauseButton.positionFromTopRight(0.010f, 0.008f);
         }
-		else // other 16:10 (8.5)
+		else // other 16:10
 		{
             Debug.Log("3");
 			title.positionFromTop( 0.16f, 0f);
@@ -932,19 +932,19 @@ public class MainMenuManager : MonoBehaviour
         soundButton.alphaTo(0f, 0f, Easing.Linear.easeOut);
         soundButton.disabled = true;
 
-        if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9 (8)
+        if (Mathf.Abs(screenRatio - 1.775f) <= 0.15f) // apple iphone 16:9
         {
             controlsButton.positionFromBottom(0.15f, -0.32f);
             musicButton.positionFromBottom(0.15f, 0f);
             soundButton.positionFromBottom(0.15f, 0.32f);
         }
-        else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3 (8.2)
+        else if (Mathf.Abs(screenRatio - 1.5f) <= 0.15f) // ipad aspect 4:3
         {
             controlsButton.positionFromBottom(0.16f, -0.32f);
             musicButton.positionFromBottom(0.16f, 0f);
             soundButton.positionFromBottom(0.16f, 0.32f);
         }
-        else // all other 16:10 (8.5)
+        else // all other 16:10
         {
             controlsButton.positionFromBottom(0.16f, -0.32f);
             musicButton.positionFromBottom(0.16f, 0f);

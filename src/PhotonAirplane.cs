@@ -345,7 +345,7 @@ public class PhotonAirplane : MonoBehaviour
 		{
 			// Only the owner or an offline plane reacts to pickups. Other clients learn of the
 			// change through the buffered RPC.
-			if(!gameObject.GetComponent<PhotonView>().isMine && !OfflineWhenSpawned) //Client Check
+			if(!photonView.isMine && !OfflineWhenSpawned) //Client Check
 			{
 				return;
 			}

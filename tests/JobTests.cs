@@ -10,7 +10,7 @@ public class JobTests : GameTest {
 		string printed = Run("wait 0.1");
 		Assert.Contains("[GA] BootUp:Android", printed);
 		Assert.True(PhotonNetwork.connected);
-		Assert.Equal(-1, UnityEngine.Screen.sleepTimeout);
+		Assert.Equal(SleepTimeout.NeverSleep, UnityEngine.Screen.sleepTimeout);
 		Assert.True(Find("AdmobManager").activeSelf);
 		Assert.True(Find("ChartBoostManager").activeSelf);
 		Assert.Contains("PopUpShowAt:float:20", Prefs());

@@ -45,8 +45,7 @@ namespace UnityEngine {
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			GameObject clone = PlayerLoop.Clone((GameObject)original, position, rotation);
-			return clone;
+			return PlayerLoop.Clone((GameObject)original, position, rotation);
 		}
 	}
 
